@@ -1,0 +1,9 @@
+using WeldeVik.Models.ChartDataTable;
+
+namespace WeldeVik.Services.ChartDataTableExportService
+{
+    public interface IChartDataTableExportService
+    {
+        byte[] ChartDataTableToExcel(ChartDataTableDto chartDataTableDto);
+    }
+}

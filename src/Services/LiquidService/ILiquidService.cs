@@ -1,0 +1,10 @@
+using DotLiquid;
+
+namespace WeldeVik.Services.LiquidService
+{
+    public interface ILiquidService
+    {
+        string ReadParseRenderTemplate(string templatePath, Hash parameters);
+        string ReadParseRenderTemplate(string templatePath);
+    }
+}
