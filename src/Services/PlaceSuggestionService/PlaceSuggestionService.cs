@@ -52,7 +52,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
             PlaceSuggestionDetailDto placeSuggestionDetail;
             // Source is compared as the enum member's name, so it must match the Sources names
             // exactly, including case.
-            if (placeSuggestion.Source == PlaceSuggestionDto.Sources.Reis.ToString())
+            if (placeSuggestion.Source == PlaceSuggestionDto.Sources.Dalberex.ToString())
             {
                 placeSuggestionDetail = GetReisSuggestionDetail(placeSuggestion);
             }
@@ -62,7 +62,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
             }
             else
             {
-                // Any Source other than Reis or Google is rejected before a property match is
+                // Any Source other than Dalberex or Google is rejected before a property match is
                 // attempted.
                 throw new ArgumentNullException("Source");
             }
@@ -101,7 +101,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
                     Id = row["id"].ToString(),
                     Description = row["displaytext"].ToString(),
                     PlaceType = row["placetype"].ToString(),
-                    Source = PlaceSuggestionDto.Sources.Reis.ToString()
+                    Source = PlaceSuggestionDto.Sources.Dalberex.ToString()
                 };
 
                 suggestions.Add(reisPlaceSuggestion);
@@ -171,7 +171,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
             var placeSuggestionDetail = new PlaceSuggestionDetailDto
             {
                 Id = dataRow["id"].ToString(),
-                Source = PlaceSuggestionDto.Sources.Reis.ToString(),
+                Source = PlaceSuggestionDto.Sources.Dalberex.ToString(),
                 Description = placeSuggestion.Description,
                 PlaceType = dataRow["placetype"].ToString(),
                 ViewPort = new ViewPortDto(new PointDto(Convert.ToDouble(dataRow["north"]), Convert.ToDouble(dataRow["east"])),
@@ -230,7 +230,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
             var placeSuggestionDetail = new PlaceSuggestionDetailDto
             {
                 Id = dataRow["id"].ToString(),
-                Source = PlaceSuggestionDto.Sources.Reis.ToString(),
+                Source = PlaceSuggestionDto.Sources.Dalberex.ToString(),
                 Description = dataRow["displaytext"].ToString(),
                 PlaceType = dataRow["placetype"].ToString(),
                 ViewPort = new ViewPortDto(new PointDto(Convert.ToDouble(dataRow["north"]), Convert.ToDouble(dataRow["east"])),

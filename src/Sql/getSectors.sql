@@ -1,0 +1,3 @@
+SELECT id, sectordesc AS SECTORDESC
+FROM sector
+ORDER BY sortorder, sectordesc

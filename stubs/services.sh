@@ -1,0 +1,20 @@
+#!/usr/bin/env bash
+# Starts what the program needs on this machine: PostgreSQL with the schema and the demo rows (the database is
+# made afresh), and the stand-ins for the outside servers. Run as root from anywhere; Debian's packages must be
+# installed (see .ci/run).
+set -euo pipefail
+root="$(cd "$(dirname "$0")/.." && pwd)"
+
+pg_ctlcluster 15 main start >/dev/null 2>&1 || true
+until pg_isready -q -h localhost; do sleep 1; done
+su postgres -c "PGOPTIONS='-c client_min_messages=warning' psql -q -v ON_ERROR_STOP=1" <<'SQL'
+DROP DATABASE IF EXISTS weldevik WITH (FORCE);
+DROP ROLE IF EXISTS weldevik;
+CREATE ROLE weldevik LOGIN PASSWORD 'weldevik';
+CREATE DATABASE weldevik OWNER weldevik;
+\c weldevik
+CREATE EXTENSION postgis;
+SQL
+export PGPASSWORD=weldevik PGOPTIONS="-c client_min_messages=warning"
+psql -q -v ON_ERROR_STOP=1 -h localhost -U weldevik -d weldevik -f "$root/src/Sql/schema.sql" -f "$root/stubs/demo-data.sql"
+echo "database weldevik loaded"
