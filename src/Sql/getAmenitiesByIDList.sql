@@ -1,0 +1,3 @@
+SELECT id, amenities, amenitiesdescription AS amenitiesDescription
+FROM amenity
+WHERE id = ANY(@Ids)
