@@ -6,6 +6,7 @@ using Microsoft.Extensions.Hosting;
 using Microsoft.IdentityModel.Tokens;
 using Serilog;
 using WeldeVik.ActionFilters;
+using WeldeVik.Models.GoogleMapImage;
 using WeldeVik.Services.CfIntegrationService;
 using WeldeVik.Services.ChartDataTableExportService;
 using WeldeVik.Services.ChartService;
@@ -30,6 +31,7 @@ namespace WeldeVik
         {
             var builder = WebApplication.CreateBuilder(args);
             var configuration = builder.Configuration;
+            GoogleMapImage.Server = configuration["mapsServer"];
 
             builder.Host.UseSerilog((context, loggerConfiguration) => loggerConfiguration
                 .ReadFrom.Configuration(context.Configuration)

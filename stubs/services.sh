@@ -18,3 +18,18 @@ SQL
 export PGPASSWORD=weldevik PGOPTIONS="-c client_min_messages=warning"
 psql -q -v ON_ERROR_STOP=1 -h localhost -U weldevik -d weldevik -f "$root/src/Sql/schema.sql" -f "$root/stubs/demo-data.sql"
 echo "database weldevik loaded"
+
+# Each stand-in is restarted; its output goes to stubs/<name>.log.
+start() {
+    local name=$1 port=$2
+    shift 2
+    pkill -f "stubs/$name" 2>/dev/null || true
+    nohup "$@" > "$root/stubs/$name.log" 2>&1 &
+    local pid=$!
+    until (exec 3<>"/dev/tcp/127.0.0.1/$port") 2>/dev/null; do
+        kill -0 "$pid" 2>/dev/null || { cat "$root/stubs/$name.log"; exit 1; }
+        sleep 0.2
+    done
+    echo "$name listening on port $port"
+}
+start maps_server.py 80 /usr/bin/python3 "$root/stubs/maps_server.py" 80

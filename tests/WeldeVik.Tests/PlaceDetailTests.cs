@@ -11,8 +11,8 @@ using Xunit;
 namespace WeldeVik.Tests
 {
     /// <summary>
-    /// Place detail, place by point, the street view page and list usage on the demo rows: P1001 has every detail
-    /// section, P1003 is affordable housing, P2001 lies in Dallas, which demo company 1 is not entitled to.
+    /// Place detail, place by point, the street view page and list usage on the demo rows: 1001 has every detail
+    /// section, 1003 is affordable housing, 2001 lies in Dallas, which demo company 1 is not entitled to.
     /// </summary>
     [Collection("Program")]
     public class PlaceDetailTests
@@ -41,7 +41,7 @@ namespace WeldeVik.Tests
         [Fact]
         public async Task DetailHasEverySectionOfAnEntitledPlaceAndRecordsUsage()
         {
-            var detail = await GetPlace("P1001");
+            var detail = await GetPlace("1001");
 
             Assert.Equal("Congress Lofts", (string) detail["place"]["propertyName"]);
             Assert.Equal(new[] { "S1001A", "S1001B" }, detail["previousSales"].Select(s => (string) s["scId"]));
@@ -61,17 +61,17 @@ namespace WeldeVik.Tests
                 detail["sections"].Select(s => (string) s["id"]));
 
             var usage = LastUsage();
-            Assert.Equal(new object[] { 501, "102", "P1001", "H" }, usage.ItemArray);
+            Assert.Equal(new object[] { 501, "102", "1001", "H" }, usage.ItemArray);
         }
 
         [Fact]
         public async Task PreflightMonitorComesOnlyWithTheClaim()
         {
-            var with = await GetPlace("P1001", hasPreflightDashboard: true);
+            var with = await GetPlace("1001", hasPreflightDashboard: true);
             Assert.True((bool) with["hasPreflightDashboard"]);
             Assert.Equal("Downtown", (string) with["preflightMarketMonitor"]["submarketName"]);
 
-            var without = await GetPlace("P1001", hasPreflightDashboard: false);
+            var without = await GetPlace("1001", hasPreflightDashboard: false);
             Assert.False((bool) without["hasPreflightDashboard"]);
             Assert.Equal(JTokenType.Null, without["preflightMarketMonitor"].Type);
             Assert.DoesNotContain(without["sections"], s => (string) s["id"] == "#preflight");
@@ -80,11 +80,11 @@ namespace WeldeVik.Tests
         [Fact]
         public async Task AffordablePlaceHasItsHousingColumnsAndUnentitledPlaceOnlyItsRow()
         {
-            var affordable = await GetPlace("P1003");
+            var affordable = await GetPlace("1003");
             Assert.Equal("800123456", (string) affordable["affPlace"]["hudIdNumber"]);
             Assert.Equal("Floor Plan Details", (string) affordable["unitMixMetaData"]["title"]);
 
-            var unentitled = await GetPlace("P2001");
+            var unentitled = await GetPlace("2001");
             Assert.False((bool) unentitled["place"]["isEntitled"]);
             Assert.Empty(unentitled["previousSales"]);
             Assert.DoesNotContain(unentitled["sections"], s => (string) s["id"] != "#preflight");
@@ -105,11 +105,11 @@ namespace WeldeVik.Tests
 
             var parcel = JObject.Parse(await (await client.PostAsync("/api/place/searchByPoint", ProgramFixture.Json(new { Lat = 30.2682, Lng = -97.7452 }))).Content.ReadAsStringAsync());
             Assert.Equal("parcelIntersect", (string) parcel["matchType"]);
-            Assert.Equal("P1001", (string) parcel["placeDetail"]["place"]["id"]);
+            Assert.Equal("1001", (string) parcel["placeDetail"]["place"]["id"]);
 
             var nearest = JObject.Parse(await (await client.PostAsync("/api/place/searchByPoint", ProgramFixture.Json(new { Lat = 30.2705, Lng = -97.7420 }))).Content.ReadAsStringAsync());
             Assert.Equal("nearestNeighbor", (string) nearest["matchType"]);
-            Assert.Equal("P1002", (string) nearest["placeDetail"]["place"]["id"]);
+            Assert.Equal("1002", (string) nearest["placeDetail"]["place"]["id"]);
 
             var none = await client.PostAsync("/api/place/searchByPoint", ProgramFixture.Json(new { Lat = 31.0, Lng = -99.0 }));
             Assert.Equal(HttpStatusCode.NotFound, none.StatusCode);
@@ -135,7 +135,7 @@ namespace WeldeVik.Tests
         [Fact]
         public async Task StreetViewPageShowsThePlacesImage()
         {
-            var page = await _program.Client().GetStringAsync("/streetView/P1001");
+            var page = await _program.Client().GetStringAsync("/streetView/1001");
 
             Assert.Matches("<img src=\"[^\"]*/maps/api/streetview\\?source=outdoor&amp;size=540x360&amp;location=30.2679,-97.7452", page);
         }

@@ -10,8 +10,8 @@ using Xunit;
 namespace WeldeVik.Tests
 {
     /// <summary>
-    /// Place search, filter, counts and outlines on the demo rows: Austin (12420, places P1001-P1004) is entitled to
-    /// demo company 1, Dallas (19100, P2001-P2002) is not.
+    /// Place search, filter, counts and outlines on the demo rows: Austin (12420, places 1001-1004) is entitled to
+    /// demo company 1, Dallas (19100, 2001-2002) is not.
     /// </summary>
     [Collection("Program")]
     public class PlaceSearchTests
@@ -46,7 +46,7 @@ namespace WeldeVik.Tests
         {
             var result = await Post("/api/place/search", new { ViewPort = Austin });
 
-            Assert.Equal(new[] { "P1001", "P1002", "P1003", "P1004" }, Ids(result["placeList"]));
+            Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Ids(result["placeList"]));
             Assert.All(result["placeList"], p => Assert.True((bool) p["isEntitled"]));
             Assert.Equal(2, (int) result["placePoolDto"]["submarketCount"]["AUS-DT"]);
             var submarketIds = (JObject) result["secondaryUserFiltersDto"]["submarketId"];
@@ -58,28 +58,28 @@ namespace WeldeVik.Tests
         public async Task SearchAppliesDrawnPolygonSectorsAndPrimaryRanges()
         {
             var downtown = new[] { new[] { new { Lat = 30.29, Lng = -97.76 }, new { Lat = 30.29, Lng = -97.72 }, new { Lat = 30.25, Lng = -97.72 }, new { Lat = 30.25, Lng = -97.76 }, new { Lat = 30.29, Lng = -97.76 } } };
-            Assert.Equal(new[] { "P1001", "P1002" }, Ids((await Post("/api/place/search", new { CustomPolygon = downtown }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1002" }, Ids((await Post("/api/place/search", new { CustomPolygon = downtown }))["placeList"]));
 
             var sectors = new Dictionary<string, bool> { { "Apt", true }, { "Aff", true }, { "Off", false } };
-            Assert.Equal(new[] { "P1001", "P1003" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SectorId = sectors }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1003" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SectorId = sectors }))["placeList"]));
 
-            Assert.Equal(new[] { "P1003", "P1004" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SizeSqftHigh = "200000" }))["placeList"]));
-            Assert.Equal(new[] { "P1001", "P1003" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SizeType = "Unit", SizeUnitLow = "100" }))["placeList"]));
-            Assert.Equal(new[] { "P1001" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, Contacts = "lone star" }))["placeList"]));
+            Assert.Equal(new[] { "1003", "1004" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SizeSqftHigh = "200000" }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1003" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, SizeType = "Unit", SizeUnitLow = "100" }))["placeList"]));
+            Assert.Equal(new[] { "1001" }, Ids((await Post("/api/place/search", new { ViewPort = Austin, Contacts = "lone star" }))["placeList"]));
         }
 
         [Fact]
         public async Task FilterAppliesSecondaryCheckBoxRangeTextAndSuppressBlankFilters()
         {
             var result = await Filter(new { SubmarketId = new Dictionary<string, bool> { { "AUS-DT", true }, { "AUS-N", false } } });
-            Assert.Equal(new[] { "P1001", "P1002" }, Ids(result["placeList"]));
+            Assert.Equal(new[] { "1001", "1002" }, Ids(result["placeList"]));
             // The pool of a check-box filter ignores that filter itself, so unticked submarkets stay to choose from.
             Assert.Equal(2, (int) result["placePoolDto"]["submarketCount"]["AUS-N"]);
 
-            Assert.Equal(new[] { "P1001", "P1002", "P1004" }, Ids((await Filter(new { VacancyLow = "0.05" }))["placeList"]));
-            Assert.Equal(new[] { "P1001", "P1004" }, Ids((await Filter(new { VacancyLow = "0.05", VacancyHigh = "0.1" }))["placeList"]));
-            Assert.Equal(new[] { "P1001" }, Ids((await Filter(new { Owner = "CONGRESS" }))["placeList"]));
-            Assert.Equal(new[] { "P1001", "P1002" }, Ids((await Filter(new { SuppressBlankDeveloperPhone = true }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1002", "1004" }, Ids((await Filter(new { VacancyLow = "0.05" }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1004" }, Ids((await Filter(new { VacancyLow = "0.05", VacancyHigh = "0.1" }))["placeList"]));
+            Assert.Equal(new[] { "1001" }, Ids((await Filter(new { Owner = "CONGRESS" }))["placeList"]));
+            Assert.Equal(new[] { "1001", "1002" }, Ids((await Filter(new { SuppressBlankDeveloperPhone = true }))["placeList"]));
         }
 
         [Fact]
@@ -87,11 +87,11 @@ namespace WeldeVik.Tests
         {
             var everywhere = new { SectorId = new Dictionary<string, bool>() };
             var all = await Filter(new { }, everywhere);
-            Assert.Equal(new[] { "P2001", "P2002" }, all["placeList"].Where(p => !(bool) p["isEntitled"]).Select(p => (string) p["id"]).OrderBy(id => id));
+            Assert.Equal(new[] { "2001", "2002" }, all["placeList"].Where(p => !(bool) p["isEntitled"]).Select(p => (string) p["id"]).OrderBy(id => id));
             Assert.False((bool) all["placePoolDto"]["isEntitled"]);
 
             var entitled = await Filter(new { SuppressNonEntitled = true }, everywhere);
-            Assert.Equal(new[] { "P1001", "P1002", "P1003", "P1004" }, Ids(entitled["placeList"]));
+            Assert.Equal(new[] { "1001", "1002", "1003", "1004" }, Ids(entitled["placeList"]));
         }
 
         [Fact]
@@ -103,7 +103,7 @@ namespace WeldeVik.Tests
             var sectors = new Dictionary<string, bool> { { "Apt", true }, { "Off", true }, { "Aff", true }, { "Ret", false } };
             var odd = (await Post("/api/place/search", new { ViewPort = Austin, SectorId = sectors }))["placePoolDto"];
             Assert.Equal(new[] { 1998m, 2004m, 2008m }, new[] { "Low", "Median", "High" }.Select(s => (decimal) odd["yearBuilt" + s]));
-            // Places without a value are left out: only P1001 and P1003 have units.
+            // Places without a value are left out: only 1001 and 1003 have units.
             Assert.Equal(200m, (decimal) odd["sizeUnitMean"]);
         }
 
@@ -126,7 +126,7 @@ namespace WeldeVik.Tests
             var first = await client.PostAsync("/api/place/counts", ProgramFixture.Json(request));
             try
             {
-                database.ExecuteQueryString("UPDATE place SET sectorid = 'Ret' WHERE id = 'P2002'");
+                database.ExecuteQueryString("UPDATE place SET sectorid = 'Ret' WHERE id = '2002'");
                 var cached = await client.PostAsync("/api/place/counts", ProgramFixture.Json(request));
                 Assert.Equal(await first.Content.ReadAsStringAsync(), await cached.Content.ReadAsStringAsync());
 
@@ -135,7 +135,7 @@ namespace WeldeVik.Tests
             }
             finally
             {
-                database.ExecuteQueryString("UPDATE place SET sectorid = 'Ind' WHERE id = 'P2002'");
+                database.ExecuteQueryString("UPDATE place SET sectorid = 'Ind' WHERE id = '2002'");
             }
         }
 

@@ -8,6 +8,11 @@ namespace WeldeVik.Models.GoogleMapImage
     {
         private const string KeyString = "YOUR_URL_SIGNING_KEY";
 
+        /// <summary>
+        /// Scheme and host of the maps web service the image URLs point at; Program sets it from the mapsServer setting.
+        /// </summary>
+        public static string Server { get; set; } = "https://maps.googleapis.com";
+
         public static string SignUrl(String url)
         {
             var encoding = new ASCIIEncoding();

@@ -44,7 +44,7 @@ namespace WeldeVik.Models.GoogleMapImage
         /// <returns></returns>
         private static string BuildImageUrl(int width, int height, List<List<PointDto>> mpoly, int polyReduceFactor)
         {
-            var url = "https://maps.googleapis.com/maps/api/staticmap?";
+            var url = GoogleMapImage.Server + "/maps/api/staticmap?";
             url = url + "&size=" + width + "x" + height;
             url = url + "&client=YOUR_MAPS_CLIENT_ID";
             if (mpoly.Count > 0)

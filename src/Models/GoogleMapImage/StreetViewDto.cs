@@ -82,7 +82,7 @@ namespace WeldeVik.Models.GoogleMapImage
 
         public string BuildImageUrl(int width, int height)
         {
-            var url = "https://maps.googleapis.com/maps/api/streetview?source=outdoor&size=";
+            var url = GoogleMapImage.Server + "/maps/api/streetview?source=outdoor&size=";
             url = url + width + "x" + height;
             if (HasDalberexDefinedImage())
             {
@@ -108,7 +108,7 @@ namespace WeldeVik.Models.GoogleMapImage
 
         public string BuildImageMetadataUrl(int width, int height)
         {
-            var url = "https://maps.googleapis.com/maps/api/streetview/metadata?source=outdoor&size=";
+            var url = GoogleMapImage.Server + "/maps/api/streetview/metadata?source=outdoor&size=";
             url = url + width + "x" + height;
             if (HasDalberexDefinedImage())
             {

@@ -116,7 +116,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
 
             // Results are restricted to the United States. A null input is sent as an empty query
             // instead of failing in the escape call.
-            var request = WebRequest.Create("https://maps.googleapis.com/maps/api/place/autocomplete/json?components=country:us&input=" + Uri.EscapeDataString(input ?? string.Empty) + "&key=" + _configuration["googleApiKey"]);
+            var request = WebRequest.Create(_configuration["mapsServer"] + "/maps/api/place/autocomplete/json?components=country:us&input=" + Uri.EscapeDataString(input ?? string.Empty) + "&key=" + _configuration["googleApiKey"]);
             request.ContentType = "application/json; charset=utf-8";
 
             var response = (HttpWebResponse) request.GetResponse();
@@ -261,7 +261,7 @@ namespace WeldeVik.Services.PlaceSuggestionService
 
             // The place id is appended unescaped; it is expected to be an id previously returned
             // by the autocomplete call.
-            var request = WebRequest.Create("https://maps.googleapis.com/maps/api/place/details/json?placeid=" + placeSuggestion.Id + "&key=" + _configuration["googleApiKey"]);
+            var request = WebRequest.Create(_configuration["mapsServer"] + "/maps/api/place/details/json?placeid=" + placeSuggestion.Id + "&key=" + _configuration["googleApiKey"]);
             request.ContentType = "application/json; charset=utf-8";
             var response = (HttpWebResponse)request.GetResponse();
             string result;
