@@ -33,3 +33,6 @@ start() {
     echo "$name listening on port $port"
 }
 start maps_server.py 80 /usr/bin/python3 "$root/stubs/maps_server.py" 80
+start portal_server.py 8081 /usr/bin/python3 "$root/stubs/portal_server.py" 8081
+# SMTP: Debian's aiosmtpd keeps each message as a file in the Maildir stubs/mail/new/.
+start mail 2525 /usr/bin/python3 -m aiosmtpd -n -l localhost:2525 -c aiosmtpd.handlers.Mailbox "$root/stubs/mail"

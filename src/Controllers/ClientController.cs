@@ -130,7 +130,7 @@ namespace WeldeVik.Controllers
 
             string templateId = _configuration["placeSearchListTemplateId"];
 
-            var queryParams = Hash.FromAnonymousObject(new { customerId, templateId });
+            var queryParams = Hash.FromAnonymousObject(new { companyId = customerId, reportTemplateId = templateId });
             DataTable dataTable = _databaseQueryService.ExecuteQuery("./Sql/entitlements.sql", queryParams);
 
       ViewData["token"] = _jwtService.GetJwtToken(

@@ -45,9 +45,9 @@ namespace WeldeVik.Tests
                 .GetJwtToken("501", "Demo Customer", companyId, "Demo Company", "", "", allowListViewDownload, hasPreflightDashboard);
         }
 
-        public HttpClient Client(string token = null)
+        public HttpClient Client(string token = null, bool allowAutoRedirect = true)
         {
-            var client = CreateClient(new WebApplicationFactoryClientOptions { BaseAddress = BaseAddress });
+            var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = allowAutoRedirect }) { BaseAddress = BaseAddress };
             if (token != null)
             {
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Bearer", token);

@@ -25,6 +25,12 @@ namespace WeldeVik.Tests
             Assert.Equal("Hello World!!!", await response.Content.ReadAsStringAsync());
         }
 
+        [Fact]
+        public async Task ErrorPageAnswers500()
+        {
+            Assert.Equal(HttpStatusCode.InternalServerError, (await _program.Client().GetAsync("/error")).StatusCode);
+        }
+
         /// <summary>
         /// Switches the database and waits until /configInfo shows it, as the settings file is reloaded when it changes.
         /// </summary>
