@@ -36,3 +36,5 @@ start maps_server.py 80 /usr/bin/python3 "$root/stubs/maps_server.py" 80
 start portal_server.py 8081 /usr/bin/python3 "$root/stubs/portal_server.py" 8081
 # SMTP: Debian's aiosmtpd keeps each message as a file in the Maildir stubs/mail/new/.
 start mail 2525 /usr/bin/python3 -m aiosmtpd -n -l localhost:2525 -c aiosmtpd.handlers.Mailbox "$root/stubs/mail"
+start chart_server.py 8082 /usr/bin/python3 "$root/stubs/chart_server.py" 8082
+start rml2pdf_server.py 8083 /usr/bin/python3 "$root/stubs/rml2pdf_server.py" 8083
