@@ -5,10 +5,9 @@ with a blank PNG of the width and height that the options' chart object asks for
 Usage: python3 stubs/chart_server.py [port]
 """
 import json
-import sys
-from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from http.server import BaseHTTPRequestHandler
 
-from png import blank_png
+from common import answer, blank_png, serve
 
 
 class Handler(BaseHTTPRequestHandler):
@@ -19,13 +18,8 @@ class Handler(BaseHTTPRequestHandler):
             status, content_type, body = 200, "image/png", blank_png(chart.get("width", 600), chart.get("height", 400))
         except (ValueError, KeyError, TypeError) as error:
             status, content_type, body = 400, "text/plain", str(error).encode()
-        self.send_response(status)
-        self.send_header("Content-Type", content_type)
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+        answer(self, status, content_type, body)
 
 
 if __name__ == "__main__":
-    port = int(sys.argv[1]) if len(sys.argv) > 1 else 8082
-    ThreadingHTTPServer(("localhost", port), Handler).serve_forever()
+    serve(Handler, 8082)

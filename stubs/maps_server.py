@@ -7,11 +7,10 @@ Usage: python3 stubs/maps_server.py [port]
 """
 import json
 import re
-import sys
-from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from http.server import BaseHTTPRequestHandler
 from urllib.parse import parse_qs, urlparse
 
-from png import blank_png
+from common import answer, blank_png, serve
 
 PLACES = [
     {"place_id": "maps-congress-lofts", "description": "Congress Lofts, 100 Congress Ave, Austin, TX, USA",
@@ -49,28 +48,20 @@ class Handler(BaseHTTPRequestHandler):
         url = urlparse(self.path)
         query = parse_qs(url.query)
         if url.path == "/maps/api/place/autocomplete/json":
-            self.answer(200, "application/json", json.dumps(autocomplete(query)).encode())
+            answer(self, 200, "application/json", json.dumps(autocomplete(query)).encode())
         elif url.path == "/maps/api/place/details/json":
-            self.answer(200, "application/json", json.dumps(details(query)).encode())
+            answer(self, 200, "application/json", json.dumps(details(query)).encode())
         elif url.path == "/maps/api/streetview/metadata":
-            self.answer(200, "application/json", json.dumps({"status": "OK"}).encode())
+            answer(self, 200, "application/json", json.dumps({"status": "OK"}).encode())
         elif url.path in ("/maps/api/staticmap", "/maps/api/streetview"):
             size = re.fullmatch(r"(\d+)x(\d+)", query.get("size", ["640x640"])[0])
             if size is None:
-                self.answer(400, "text/plain", b"size must be WIDTHxHEIGHT")
+                answer(self, 400, "text/plain", b"size must be WIDTHxHEIGHT")
             else:
-                self.answer(200, "image/png", blank_png(size.group(1), size.group(2)))
+                answer(self, 200, "image/png", blank_png(size.group(1), size.group(2)))
         else:
-            self.answer(404, "text/plain", b"not found")
-
-    def answer(self, status, content_type, body):
-        self.send_response(status)
-        self.send_header("Content-Type", content_type)
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+            answer(self, 404, "text/plain", b"not found")
 
 
 if __name__ == "__main__":
-    port = int(sys.argv[1]) if len(sys.argv) > 1 else 80
-    ThreadingHTTPServer(("localhost", port), Handler).serve_forever()
+    serve(Handler, 80)

@@ -5,8 +5,9 @@ The real portal knows the signed-in user from its session cookies; this stand-in
 Usage: python3 stubs/portal_server.py [port]
 """
 import json
-import sys
-from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from http.server import BaseHTTPRequestHandler
+
+from common import answer, serve
 
 PROFILE = {
     "HASPLACESEARCH": True,
@@ -26,16 +27,10 @@ PROFILE = {
 class Handler(BaseHTTPRequestHandler):
     def do_GET(self):
         if self.path.split("?")[0] == "/placeAuth":
-            body, status = json.dumps(PROFILE).encode(), 200
+            answer(self, 200, "application/json", json.dumps(PROFILE).encode())
         else:
-            body, status = b"{}", 404
-        self.send_response(status)
-        self.send_header("Content-Type", "application/json")
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+            answer(self, 404, "application/json", b"{}")
 
 
 if __name__ == "__main__":
-    port = int(sys.argv[1]) if len(sys.argv) > 1 else 8081
-    ThreadingHTTPServer(("localhost", port), Handler).serve_forever()
+    serve(Handler, 8081)

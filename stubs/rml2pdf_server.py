@@ -11,14 +11,15 @@ import base64
 import io
 import json
 import os
-import sys
 import xml.etree.ElementTree as ElementTree
-from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
+from http.server import BaseHTTPRequestHandler
 
 from reportlab.lib import colors
 from reportlab.lib.pagesizes import letter
 from reportlab.lib.styles import getSampleStyleSheet
 from reportlab.platypus import Image, PageBreak, Paragraph, SimpleDocTemplate, Spacer, Table, TableStyle
+
+from common import answer, serve
 
 STYLES = getSampleStyleSheet()
 PARAGRAPH_STYLES = {"title": "Title", "h1": "Heading1", "h2": "Heading2", "h3": "Heading3", "para": "Normal"}
@@ -75,13 +76,8 @@ class Handler(BaseHTTPRequestHandler):
             status, content_type, body = 200, "application/pdf", rml_to_pdf(request["Rml"])
         except (ValueError, KeyError, TypeError, ElementTree.ParseError) as error:
             status, content_type, body = 400, "text/plain", str(error).encode()
-        self.send_response(status)
-        self.send_header("Content-Type", content_type)
-        self.send_header("Content-Length", str(len(body)))
-        self.end_headers()
-        self.wfile.write(body)
+        answer(self, status, content_type, body)
 
 
 if __name__ == "__main__":
-    port = int(sys.argv[1]) if len(sys.argv) > 1 else 8083
-    ThreadingHTTPServer(("localhost", port), Handler).serve_forever()
+    serve(Handler, 8083)
