@@ -2,12 +2,10 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Data;
-using System.Diagnostics;
 using System.Linq;
 using System.Text.RegularExpressions;
 using DotLiquid;
 using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.Logging;
 using Npgsql;
 using NpgsqlTypes;
 using WeldeVik.Services.LiquidService;
@@ -24,13 +22,11 @@ namespace WeldeVik.Services.DatabaseQueryService
         private static readonly Regex ParameterName = new Regex(@"(?<![@\w])@(\w+)");
         private readonly IConfiguration _configuration;
         private readonly ILiquidService _liquidService;
-        private readonly ILogger _logger;
 
-        public DatabaseQueryService(IConfiguration configuration, ILiquidService liquidService, ILogger<DatabaseQueryService> logger)
+        public DatabaseQueryService(IConfiguration configuration, ILiquidService liquidService)
         {
             _configuration = configuration;
             _liquidService = liquidService;
-            _logger = logger;
         }
 
         public DataTable ExecuteQuery(string queryTemplatePath, Hash parameters)
@@ -51,7 +47,7 @@ namespace WeldeVik.Services.DatabaseQueryService
                         command.Parameters.Add(ToParameter(name, value));
                     }
                 }
-                return Execute(command, queryTemplatePath);
+                return Execute(command);
             }
         }
 
@@ -59,7 +55,7 @@ namespace WeldeVik.Services.DatabaseQueryService
         {
             using (var command = new NpgsqlCommand(sql))
             {
-                return Execute(command, sql);
+                return Execute(command);
             }
         }
 
@@ -78,7 +74,7 @@ namespace WeldeVik.Services.DatabaseQueryService
             }
         }
 
-        private DataTable Execute(NpgsqlCommand command, string description)
+        private DataTable Execute(NpgsqlCommand command)
         {
             var connectionStringBuilder = new NpgsqlConnectionStringBuilder
             {
@@ -88,7 +84,6 @@ namespace WeldeVik.Services.DatabaseQueryService
                 Password = _configuration["database:password"]
             };
 
-            Stopwatch stopwatch = Stopwatch.StartNew();
             var dataTable = new DataTable();
             using (var connection = new NpgsqlConnection(connectionStringBuilder.ConnectionString))
             {
@@ -107,16 +102,6 @@ namespace WeldeVik.Services.DatabaseQueryService
                         dataTable.Rows.Add(row);
                     }
                 }
-            }
-            stopwatch.Stop();
-
-            if (_configuration["database:executionTimeWarning"] != null && stopwatch.ElapsedMilliseconds > Convert.ToInt64(_configuration["database:executionTimeWarning"]))
-            {
-                _logger.LogWarning("Query {@Query}: {@ElapsedMilliseconds}ms", description, stopwatch.ElapsedMilliseconds);
-            }
-            else
-            {
-                _logger.LogDebug("Query {@Query}: {@ElapsedMilliseconds}ms", description, stopwatch.ElapsedMilliseconds);
             }
             return dataTable;
         }
