@@ -32,6 +32,7 @@ namespace WeldeVik.Services.DatabaseQueryService
         public DataTable ExecuteQuery(string queryTemplatePath, Hash parameters)
         {
             string sql = _liquidService.ReadParseRenderTemplate(queryTemplatePath, parameters);
+            // Names match without regard to case: ReportService.GetXls hands the ids on as "ids", the others as "Ids".
             var values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
             foreach (var parameter in parameters)
             {
