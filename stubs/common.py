@@ -28,4 +28,5 @@ def answer(handler, status, content_type, body):
 def serve(handler_class, default_port):
     """Listens on localhost, on the port given as the first argument or the default."""
     port = int(sys.argv[1]) if len(sys.argv) > 1 else default_port
+    handler_class.protocol_version = "HTTP/1.1"  # keeps connections open, as the real servers do
     ThreadingHTTPServer(("localhost", port), handler_class).serve_forever()
