@@ -17,9 +17,11 @@ def blank_png(width, height):
     return b"\x89PNG\r\n\x1a\n" + _chunk(b"IHDR", header) + _chunk(b"IDAT", zlib.compress(rows)) + _chunk(b"IEND", b"")
 
 
-def answer(handler, status, content_type, body):
+def answer(handler, status, content_type, body, headers=()):
     handler.send_response(status)
     handler.send_header("Content-Type", content_type)
+    for name, value in headers:
+        handler.send_header(name, value)
     handler.send_header("Content-Length", str(len(body)))
     handler.end_headers()
     handler.wfile.write(body)

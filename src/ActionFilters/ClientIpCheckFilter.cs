@@ -23,7 +23,8 @@ namespace WeldeVik.ActionFilters
         {
             var remoteIp = context.HttpContext.Connection.RemoteIpAddress;
             var ip = _safelist.Split(',');
-            var bytes = remoteIp.GetAddressBytes();
+            // A dual-stack listener shows an IPv4 caller as an IPv4-mapped IPv6 address.
+            var bytes = (remoteIp.IsIPv4MappedToIPv6 ? remoteIp.MapToIPv4() : remoteIp).GetAddressBytes();
             var badIp = true;
             foreach (var address in ip)
             {

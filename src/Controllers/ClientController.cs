@@ -151,7 +151,7 @@ namespace WeldeVik.Controllers
             {
                 dataDictionary.Terms.ForEach(t => t.Visible = false);
                 customerDefaults.ForEach(id =>
-                    dataDictionary.Terms.Find(t => t.Id == id.ToString()).Visible = true);
+                    dataDictionary.Terms.Find(t => t.Id == id.ToString())?.Visible = true);
             }
 
             ViewData["dataDictionary"] = dataDictionary;
@@ -164,7 +164,8 @@ namespace WeldeVik.Controllers
                     Path = cookie.Path,
                     Secure = cookie.Secure,
                     HttpOnly = cookie.HttpOnly,
-                    Expires = new DateTimeOffset(cookie.Expires)
+                    // A session cookie has no expiry and stays one.
+                    Expires = cookie.Expires == DateTime.MinValue ? null : new DateTimeOffset(cookie.Expires)
                 };
 
                 Response.Cookies.Append(cookie.Name, WebUtility.UrlDecode(cookie.Value), cookieOptions);
@@ -215,7 +216,7 @@ namespace WeldeVik.Controllers
             return Json(config);
         }
 
-        [AllowAnonymous]
+        [Authorize]
         [HttpGet]
         [Route("/setDbConfig")]
         public IActionResult SetDbConfig(string serverName, string initialCatalog)
@@ -408,6 +409,12 @@ namespace WeldeVik.Controllers
         [HttpGet("/searchTest")]
         public IActionResult SearchTest()
         {
+            // The test token is only handed out where authentication is not enforced.
+            if (Convert.ToBoolean(_configuration["enforceAuthentication"]))
+            {
+                return this.Redirect(_configuration["cfServer"] ?? "");
+            }
+
             PrimaryUserFiltersDto primaryUserFilters = new PrimaryUserFiltersDto();
             foreach (var sector in _placeService.GetSectorList())
             {

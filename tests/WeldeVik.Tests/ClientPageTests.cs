@@ -38,8 +38,11 @@ namespace WeldeVik.Tests
         [Fact]
         public async Task MainPageShowsThePortalFramesAndItsTokenOpensTheApi()
         {
-            var page = await _program.Client().GetStringAsync("/");
+            var response = await _program.Client().GetAsync("/");
+            var page = await response.Content.ReadAsStringAsync();
 
+            // The portal's session cookie is relayed as a session cookie.
+            Assert.DoesNotContain("expires", response.Headers.GetValues("Set-Cookie").Single(c => c.StartsWith("CFID=")));
             Assert.Contains("<header>Demo Portal</header>", page);
             Assert.Contains("<footer>Demo Portal footer</footer>", page);
             Assert.Equal(7, ((JObject) PageValue(page, "primaryUserFilters")["SectorId"]).Count);
@@ -69,7 +72,7 @@ namespace WeldeVik.Tests
         }
 
         [Fact]
-        public async Task PortalAnswerWithoutPlaceSearchRedirectsToThePortalWhenAuthenticationIsEnforced()
+        public async Task PortalAnswerWithoutPlaceSearchAndTheSearchTestRedirectToThePortalWhenAuthenticationIsEnforced()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -97,6 +100,10 @@ namespace WeldeVik.Tests
                 Assert.Equal(HttpStatusCode.Redirect, response.StatusCode);
                 Assert.Equal(new Uri(portal), response.Headers.Location);
                 await answer;
+
+                var searchTest = await _program.Client(allowAutoRedirect: false).GetAsync("/searchTest");
+                Assert.Equal(HttpStatusCode.Redirect, searchTest.StatusCode);
+                Assert.Equal(new Uri(portal), searchTest.Headers.Location);
             }
             finally
             {
@@ -109,7 +116,8 @@ namespace WeldeVik.Tests
         public async Task SavedColumnsAreTheOnlyVisibleTermsOnTheNextPage()
         {
             var client = _program.Client(_program.Token());
-            var terms = new[] { "1", "2", "3" }.Select(id => new { Id = id, Visible = id != "3" });
+            // Term 99999 is not in the data dictionary.
+            var terms = new[] { "1", "2", "3", "99999" }.Select(id => new { Id = id, Visible = id != "3" });
             try
             {
                 Assert.Equal(HttpStatusCode.OK, (await client.PostAsync("/setDefaults/", ProgramFixture.Json(new { Terms = terms }))).StatusCode);

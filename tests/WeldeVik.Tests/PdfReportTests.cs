@@ -1,8 +1,11 @@
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using WeldeVik.Models;
+using WeldeVik.Models.GoogleMapImage;
 using Xunit;
 
 namespace WeldeVik.Tests
@@ -60,14 +63,30 @@ namespace WeldeVik.Tests
         }
 
         [Fact]
-        public async Task SeveralPlacesAddTheSummaryPage()
+        public async Task SeveralPlacesAddTheSummaryPageAndFollowTheRequestsOrder()
         {
-            var pdf = await Pdf(new[] { Section("#overview") }, true, "1001", "1003");
+            var pdf = await Pdf(new[] { Section("#overview") }, true, "1004", "1001", "1003", "1002");
 
             Assert.Equal(1, Count(pdf, "Property Summary"));
             Assert.Equal(1, Count(pdf, "Properties by Sector"));
             Assert.Equal(1, Count(pdf, "Parmer Commons - Affordable Housing"));
             Assert.Equal(1, Count(pdf, "800123456"));
+            var names = new[] { "Wells Branch Center - Retail", "Congress Lofts - Apartment", "Parmer Commons - Affordable Housing", "Lavaca Tower - Office" };
+            var positions = names.Select(name => pdf.IndexOf("(" + name + ") Tj")).ToList();
+            Assert.True(positions[0] > pdf.IndexOf("(Property Summary) Tj"));
+            Assert.Equal(positions.OrderBy(position => position), positions);
+        }
+
+        [Fact]
+        public void MapOfManySmallPartsKeepsEachPartsFirstPointWhenItCannotGetShorter()
+        {
+            var parts = Enumerable.Range(0, 500).Select(i => new List<PointDto> { new PointDto(30.0, -97.7 + i / 1000.0), new PointDto(30.1, -97.6), new PointDto(30.2, -97.5) }).ToList();
+
+            string url = new StaticMapDto(null, parts).ImageUrl;
+
+            Assert.Equal(500, Regex.Matches(url, "&path=").Count);
+            Assert.Equal(500, Regex.Matches(url, "30,-9").Count);
+            Assert.Contains("&signature=", url);
         }
 
         [Fact]

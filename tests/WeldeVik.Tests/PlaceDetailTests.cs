@@ -1,10 +1,18 @@
+using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.Abstractions;
+using Microsoft.AspNetCore.Mvc.Filters;
+using Microsoft.AspNetCore.Routing;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Extensions.Logging.Abstractions;
 using Newtonsoft.Json.Linq;
+using WeldeVik.ActionFilters;
 using WeldeVik.Services.DatabaseQueryService;
 using Xunit;
 
@@ -130,6 +138,19 @@ namespace WeldeVik.Tests
             {
                 configuration["ApiSafeList"] = safeList;
             }
+        }
+
+        [Fact]
+        public void ByPointAcceptsASafeListedIPv4CallerSeenThroughADualStackListener()
+        {
+            var httpContext = new DefaultHttpContext();
+            httpContext.Connection.RemoteIpAddress = IPAddress.Parse("::ffff:127.0.0.1");
+            var context = new ActionExecutingContext(new ActionContext(httpContext, new RouteData(), new ActionDescriptor()),
+                new List<IFilterMetadata>(), new Dictionary<string, object>(), null);
+
+            new ClientIpCheckFilter(NullLogger<ClientIpCheckFilter>.Instance, _program.Services.GetRequiredService<IConfiguration>()).OnActionExecuting(context);
+
+            Assert.Null(context.Result);
         }
 
         [Fact]

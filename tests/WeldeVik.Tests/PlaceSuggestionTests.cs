@@ -104,6 +104,9 @@ namespace WeldeVik.Tests
 
             var metro = await Detail("/api/placeSuggestion/point", new { Lat = 30.1, Lng = -97.9 });
             Assert.Equal("12420", (string) metro["id"]);
+
+            var none = await _program.Client().PostAsync("/api/placeSuggestion/point", ProgramFixture.Json(new { Lat = 10.0, Lng = 10.0 }));
+            Assert.Equal(HttpStatusCode.NoContent, none.StatusCode);
         }
     }
 }

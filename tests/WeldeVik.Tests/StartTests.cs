@@ -52,7 +52,11 @@ namespace WeldeVik.Tests
         [Fact]
         public async Task DatabaseSwitchRewritesSettingsAndLaterQueriesUseThem()
         {
-            var client = _program.Client();
+            var anonymous = await _program.Client().GetAsync("/setDbConfig?serverName=192.0.2.10&initialCatalog=weldevik");
+            Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
+            Assert.Equal("localhost", (string) JObject.Parse(await _program.Client().GetStringAsync("/configInfo"))["serverName"]);
+
+            var client = _program.Client(_program.Token());
             try
             {
                 await SwitchDatabase(client, "127.0.0.1", "weldevik");

@@ -25,7 +25,7 @@ namespace WeldeVik.Models.GoogleMapImage
 
             // compute the hash
             var urlBytes = encoding.GetBytes(uri.LocalPath + uri.Query);
-            var algorithm = new HMACSHA1(privateKeyBytes);
+            using var algorithm = new HMACSHA1(privateKeyBytes);
             var hash = algorithm.ComputeHash(urlBytes);
 
             // convert the bytes to string and make url-safe

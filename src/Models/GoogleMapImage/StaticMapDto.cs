@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 using WeldeVik.Models.Place;
@@ -56,12 +57,13 @@ namespace WeldeVik.Models.GoogleMapImage
 
                     foreach (var mpPt in mPoly)
                     {
-                        url = url + $"|{mpPt.Lat},{mpPt.Lng}";
+                        url = url + FormattableString.Invariant($"|{mpPt.Lat},{mpPt.Lng}");
                     }
                 }
             }
 
-            if (url.Length >= 8192)
+            // Once every part is down to its first point, a larger factor cannot shorten the URL.
+            if (url.Length >= 8192 && mpoly.Any(part => part.Count > polyReduceFactor))
             {
                 return BuildImageUrl(width, height, mpoly, polyReduceFactor + 1);
             }

@@ -87,18 +87,18 @@ namespace WeldeVik.Models.GoogleMapImage
             if (HasDalberexDefinedImage())
             {
                 url = url + "&location=";
-                url = url + Imagelatitude + "," + Imagelongitude;
+                url = url + FormattableString.Invariant($"{Imagelatitude},{Imagelongitude}");
                 url = url + "&fov=";
-                url = url + Imagefov;
+                url = url + FormattableString.Invariant($"{Imagefov}");
                 url = url + "&heading=";
-                url = url + Imageheading;
+                url = url + FormattableString.Invariant($"{Imageheading}");
                 url = url + "&pitch=";
-                url = url + Imagepitch;
+                url = url + FormattableString.Invariant($"{Imagepitch}");
             }
             else
             {
                 url = url + "&location=";
-                url = url + Address;
+                url = url + Uri.EscapeDataString(Address);
             }
             url = url + "&client=YOUR_MAPS_CLIENT_ID";
 
@@ -113,18 +113,18 @@ namespace WeldeVik.Models.GoogleMapImage
             if (HasDalberexDefinedImage())
             {
                 url = url + "&location=";
-                url = url + Imagelatitude + "," + Imagelongitude;
+                url = url + FormattableString.Invariant($"{Imagelatitude},{Imagelongitude}");
                 url = url + "&fov=";
-                url = url + Imagefov;
+                url = url + FormattableString.Invariant($"{Imagefov}");
                 url = url + "&heading=";
-                url = url + Imageheading;
+                url = url + FormattableString.Invariant($"{Imageheading}");
                 url = url + "&pitch=";
-                url = url + Imagepitch;
+                url = url + FormattableString.Invariant($"{Imagepitch}");
             }
             else
             {
                 url = url + "&location=";
-                url = url + Address;
+                url = url + Uri.EscapeDataString(Address);
             }
             url = url + "&client=YOUR_MAPS_CLIENT_ID";
 

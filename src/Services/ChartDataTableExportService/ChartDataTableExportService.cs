@@ -101,6 +101,7 @@ namespace WeldeVik.Services.ChartDataTableExportService
 
 
             var excelAsByteArray = excelPackage.GetAsByteArray();
+            excelPackage.Dispose();
             return excelAsByteArray;
         }
     }

@@ -225,6 +225,11 @@ namespace WeldeVik.Services.PlaceSuggestionService
 
 
             var dataTable = _databaseQueryService.ExecuteQuery("./Sql/getPlaceSuggestionDetailByPoint.sql", filterHash);
+            // A point that falls inside no stored area has no detail.
+            if (dataTable.Rows.Count == 0)
+            {
+                return null;
+            }
             var dataRow = dataTable.Rows[0];
 
             var placeSuggestionDetail = new PlaceSuggestionDetailDto

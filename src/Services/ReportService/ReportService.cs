@@ -175,7 +175,9 @@ namespace WeldeVik.Services.ReportService
             Hash reportIconsParameters = GetReportIcons();
             
             //  PropertyPdfReportDto that will hold the rml strings for each sub report
-            Parallel.ForEach(placeDetailList, placeDetailDto =>
+            //  Each place's report takes its own slot after the summary, so the PDF keeps the request's order
+            propertyPdfReportList.AddRange(new PropertyPdfReportDto[placeDetailList.Count]);
+            Parallel.ForEach(placeDetailList, (placeDetailDto, loopState, placeIndex) =>
             {
                 _logger.LogDebug("Starting rml on " + placeDetailDto.Place.Id);
                 //  Create the local parameters hash for this specific property and add basic info to it
@@ -322,10 +324,10 @@ namespace WeldeVik.Services.ReportService
                     }
                 }
 
-                // List<T>.Add is not thread-safe, and the loop body runs concurrently.
+                // The loop body runs concurrently on the shared list.
                 lock (propertyPdfReportList)
                 {
-                    propertyPdfReportList.Add(propertyPdfReport);
+                    propertyPdfReportList[propertyPdfReportList.Count - placeDetailList.Count + (int) placeIndex] = propertyPdfReport;
                 }
                 _logger.LogDebug("Finish rml on " + placeDetailDto.Place.Id);
             });
@@ -384,6 +386,7 @@ namespace WeldeVik.Services.ReportService
             AddAboutDalberexTab(ref excelPackage);
             
             byte[] excelBytes = excelPackage.GetAsByteArray();
+            excelPackage.Dispose();
             return excelBytes;
         }
 
@@ -594,7 +597,7 @@ namespace WeldeVik.Services.ReportService
         {
             excelWorksheet.Row(1).Height = 60;
             excelWorksheet.Row(2).Height = 10;
-            var image = Image.FromFile($".{Path.DirectorySeparatorChar}Assets{Path.DirectorySeparatorChar}dalberexLogo.png");
+            using var image = Image.FromFile($".{Path.DirectorySeparatorChar}Assets{Path.DirectorySeparatorChar}dalberexLogo.png");
             var picture = excelWorksheet.Drawings.AddPicture("Dalberex Logo", image);
             picture.SetPosition(0, 0, 0, 0);
         }
@@ -642,7 +645,7 @@ namespace WeldeVik.Services.ReportService
         private string GetPlaceInfoRml(Hash parameters)
         {
 
-            WebClient webClient = new WebClient();
+            using WebClient webClient = new WebClient();
             byte[] streetViewImageBytes = webClient.DownloadData(((PlaceDto)parameters["Place"]).StreetViewImageUrl);
             parameters["streetViewImageBytes"] = Convert.ToBase64String(streetViewImageBytes);
             
@@ -701,7 +704,7 @@ namespace WeldeVik.Services.ReportService
             
             // The submarket map is fetched before the section renders because the template embeds
             // it from parameters.
-            WebClient webClient = new WebClient();
+            using WebClient webClient = new WebClient();
             byte[] submarketStaticMapImageBytes = webClient.DownloadData(((PlaceDto)parameters["Place"]).SubmarketStaticMapImageUrl);
             parameters["submarketStaticMapImageBytes"] = Convert.ToBase64String(submarketStaticMapImageBytes);
             
