@@ -126,11 +126,11 @@ namespace WeldeVik.Controllers
                 return this.Redirect(_configuration["cfServer"] ?? "");
             }
 
-            string customerId = data["COMPANYID"].ToString();
+            string companyId = data["COMPANYID"].ToString();
 
             string templateId = _configuration["placeSearchListTemplateId"];
 
-            var queryParams = Hash.FromAnonymousObject(new { companyId = customerId, reportTemplateId = templateId });
+            var queryParams = Hash.FromAnonymousObject(new { companyId, reportTemplateId = templateId });
             DataTable dataTable = _databaseQueryService.ExecuteQuery("./Sql/entitlements.sql", queryParams);
 
       ViewData["token"] = _jwtService.GetJwtToken(
