@@ -101,11 +101,11 @@ namespace WeldeVik.Services.PlaceService
 
         public List<MarketContextDto> GetMarketContexDtoList(List<string> ids)
         {
-            var liquidHashForUnitMix = new Hash {
+            var liquidHashForMarketContext = new Hash {
                 { "Ids", ids }
             };
 
-            DataTable marketContextDataTable = _databaseQueryService.ExecuteQuery("./Sql/getMarketContextByIDList.sql", liquidHashForUnitMix);
+            DataTable marketContextDataTable = _databaseQueryService.ExecuteQuery("./Sql/getMarketContextByIDList.sql", liquidHashForMarketContext);
             List<MarketContextDto> marketContextDtoList = new List<MarketContextDto>();
             foreach (DataRow dataRow in marketContextDataTable.Rows) {
                 marketContextDtoList.Add(new MarketContextDto {
@@ -425,11 +425,11 @@ namespace WeldeVik.Services.PlaceService
                     {
                         placeName=placeSuggestionDetail.Id.ToLower();
                     } else {
-                        var liquidHashForAppraisal = Hash.FromAnonymousObject(new { 
+                        var liquidHashForPlaceByPoint = Hash.FromAnonymousObject(new { 
                             lat = placeSuggestionDetail.LocationPoint.Lat, 
                             lng = placeSuggestionDetail.LocationPoint.Lng
                         });
-                        DataTable placeDataTable = _databaseQueryService.ExecuteQuery("./Sql/getPlaceByPoint.sql", liquidHashForAppraisal);
+                        DataTable placeDataTable = _databaseQueryService.ExecuteQuery("./Sql/getPlaceByPoint.sql", liquidHashForPlaceByPoint);
                         if ( placeDataTable.Rows.Count > 0) {
                             placeName=placeDataTable.Rows[0]["id"].ToString();
                         }
