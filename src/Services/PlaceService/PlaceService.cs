@@ -210,11 +210,9 @@ namespace WeldeVik.Services.PlaceService
             {
                 SaleDto saleDto = new SaleDto(dataRow);
 
-                List<ContactDto> tempContactDtoList =  contactDtoList.FindAll(c => c.ScId == saleDto.ScId);
-                saleDto.Contacts = tempContactDtoList.ToList();
+                saleDto.Contacts = contactDtoList.FindAll(c => c.ScId == saleDto.ScId);
 
-                List<TenantDto> tempTenantDtoList =  tenantDtoList.FindAll(t => t.Id == saleDto.ScId);
-                saleDto.Tenants = tempTenantDtoList.OrderByDescending(t => t.Size).ToList();
+                saleDto.Tenants = tenantDtoList.FindAll(t => t.Id == saleDto.ScId).OrderByDescending(t => t.Size).ToList();
 
                 returnSaleDtoList.Add(saleDto);
             }
