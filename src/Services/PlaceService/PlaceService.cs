@@ -405,11 +405,11 @@ namespace WeldeVik.Services.PlaceService
                 }
             }
 
-            var unEntitledCount = from p in placeDtoList
+            var unEntitledIds = from p in placeDtoList
                                         where p.IsEntitled == false
                                         select p.Id;
 
-            placePoolDto.IsEntitled = !unEntitledCount.Any();
+            placePoolDto.IsEntitled = !unEntitledIds.Any();
             return(placePoolDto);
         }
 
