@@ -151,18 +151,18 @@ namespace WeldeVik.Models
 
             foreach (var textFilter in textFilterList)
             {
-                var id = userFilters.GetType().GetProperty(textFilter).GetValue(userFilters);
+                var textFilterValue = userFilters.GetType().GetProperty(textFilter).GetValue(userFilters);
                 // Text filters that are null are skipped. Where there is no dictionary term, the
                 // raw property name is used as the label.
-                if (id != null)
+                if (textFilterValue != null)
                 {
                     if (dataDictionary.TermsKeyValueLookup.ContainsKey(textFilter))
                     {
-                        SearchParameterList.Add(new KeyValuePair<string, string>(dataDictionary.TermsKeyValueLookup[textFilter].ToString(), id.ToString()));
+                        SearchParameterList.Add(new KeyValuePair<string, string>(dataDictionary.TermsKeyValueLookup[textFilter].ToString(), textFilterValue.ToString()));
                     }
                     else
                     {
-                        SearchParameterList.Add(new KeyValuePair<string, string>(textFilter, id.ToString()));
+                        SearchParameterList.Add(new KeyValuePair<string, string>(textFilter, textFilterValue.ToString()));
                     }
                 }
             }
