@@ -175,8 +175,8 @@ namespace WeldeVik.Services.ReportService
             Hash reportIconsParameters = GetReportIcons();
             
             //  PropertyPdfReportDto that will hold the rml strings for each sub report
-            //  Each place's report takes its own slot after the summary, so the PDF keeps the request's order
-            propertyPdfReportList.AddRange(new PropertyPdfReportDto[placeDetailList.Count]);
+            //  Each place's report takes its own slot, so the PDF keeps the request's order
+            PropertyPdfReportDto[] placePdfReports = new PropertyPdfReportDto[placeDetailList.Count];
             Parallel.ForEach(placeDetailList, (placeDetailDto, loopState, placeIndex) =>
             {
                 _logger.LogDebug("Starting rml on " + placeDetailDto.Place.Id);
@@ -324,13 +324,10 @@ namespace WeldeVik.Services.ReportService
                     }
                 }
 
-                // The loop body runs concurrently on the shared list.
-                lock (propertyPdfReportList)
-                {
-                    propertyPdfReportList[propertyPdfReportList.Count - placeDetailList.Count + (int) placeIndex] = propertyPdfReport;
-                }
+                placePdfReports[placeIndex] = propertyPdfReport;
                 _logger.LogDebug("Finish rml on " + placeDetailDto.Place.Id);
             });
+            propertyPdfReportList.AddRange(placePdfReports);
             
             // Only the first comma of the suggestion description becomes a line break. For
             // example, "Austin, TX, USA" renders as "Austin<br /> TX, USA". The pattern is escaped
